@@ -43,9 +43,9 @@ namespace NationalInstruments.TestStand.Profiler
         double mEndTimeForUnterminatedOperations = -1;
 
         /// <summary>
-        /// Starts with every mechanism bit set except DummyFirst.
+        /// Starts with every mechanism bit set.
         /// </summary>
-        MechanismFlags _mVisibleMechanisms = ~MechanismFlags.DummyFirst;
+        MechanismFlags _mVisibleMechanisms = MechanismFlags.All;
 
         HashSet<string> mHiddenAdapters = new HashSet<string>();
 

@@ -87,6 +87,27 @@ namespace NationalInstruments.TestStand.Profiler
         {
             mEngine = EngineSingleton.Engine;
         }
+
+        /// <summary>
+        /// Starts receiving the engine's UI messages; the new output messages go to the callback.
+        /// </summary>
+        public void Connect(NewMessagesAvailable newMessagesAvailableCallback, EventAnalyzer eventAnalyzer)
+        {
+            mNewMessagesAvailableCallback = newMessagesAvailableCallback;
+            mEventAnalyzer = eventAnalyzer;
+            mApplicationMgr = mEngine.GetInternalOption(InternalOptions.InternalOptionAppMgr) as ApplicationMgr;
+            if (mApplicationMgr != null)
+                mApplicationMgr.UIMessageEvent += appMgrEvents_UIMessageEvent;
+        }
+
+        public void Disconnect()
+        {
+            if (mApplicationMgr != null)
+                mApplicationMgr.UIMessageEvent -= appMgrEvents_UIMessageEvent;
+            mApplicationMgr = null;
+            mNewMessagesAvailableCallback = null;
+            mEventAnalyzer = null;
+        }
         
         /// <summary>
         /// A lot controller is marked by a boolean attribute on the execution's run-time variables;

@@ -96,7 +96,7 @@ namespace NationalInstruments.TestStand.Profiler
             // argument is true only when data was replaced or appended.
             listView.SetVirtualListSize(EventAnalyzer.Actions.Count, updateFlags == UpdateFlags.AllDataChanged || updateFlags == UpdateFlags.NewDataAppended);
             // NoUpdate still resizes the list but skips the repaint.
-            if (updateFlags == UpdateFlags.NoUpdate)
+            if (updateFlags == UpdateFlags.NoChange)
                 return;
             listView.Invalidate();
         }

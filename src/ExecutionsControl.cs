@@ -52,7 +52,7 @@ namespace NationalInstruments.TestStand.Profiler
             // The row count follows the analyzer's execution list. NoUpdate resizes the list but
             // skips the repaint.
             listView.SetVirtualListSize(EventAnalyzer.Executions.Count, updateFlags == UpdateFlags.AllDataChanged || updateFlags == UpdateFlags.NewDataAppended);
-            if (updateFlags == UpdateFlags.NoUpdate)
+            if (updateFlags == UpdateFlags.NoChange)
                 return;
             listView.Invalidate();
         }

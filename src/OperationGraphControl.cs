@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing.Text;
 using System.Drawing;
 using System.Linq;
+using NationalInstruments.TestStand.TSUtils;
 
 namespace NationalInstruments.TestStand.Profiler
 {

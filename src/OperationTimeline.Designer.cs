@@ -8,8 +8,6 @@ using System.Windows.Forms;
 
 namespace NationalInstruments.TestStand.Profiler
 {
-	public enum ZoomModes { FitToWindow, Manual };
-
 	#region class TimelineGraphControl
 
 	abstract partial class TimelineGraphControl : ProfilerBaseControl

@@ -223,7 +223,7 @@ namespace NationalInstruments.TestStand.Profiler
                     }
                     catch (Exception e)
                     {
-                        ((NationalInstruments.TestStand.Interop.UI.IApplicationMgr)((IEngine)EngineSingleton.Engine).GetInternalOption(InternalOptions.OptApplicationMgr)).RaiseError(-17500, e.Message);
+                        ((NationalInstruments.TestStand.Interop.UI.IApplicationMgr)((IEngine)EngineSingleton.Engine).GetInternalOption(InternalOptions.InternalOptionAppMgr)).RaiseError(-17500, e.Message);
                         // The pause after reporting the error keeps repeated update calls from
                         // raising the same error over and over.
                         System.Threading.Thread.Sleep(5000);
@@ -343,7 +343,7 @@ namespace NationalInstruments.TestStand.Profiler
             listView.SetVirtualListSize(EventAnalyzer.Operations.Count, updateFlags == UpdateFlags.AllDataChanged || updateFlags == UpdateFlags.NewDataAppended);
 
             // Reset listview since rows contain cached strings from GetColumnText
-            if (updateFlags != UpdateFlags.None)
+            if (updateFlags != UpdateFlags.NoChange)
             {
                 listView.Invalidate();
                 LogOperations(updateFlags);

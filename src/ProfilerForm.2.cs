@@ -928,7 +928,7 @@ namespace NationalInstruments.TestStand.Profiler
 
         NumericUpDown ActiveZoomNumeric()
         {
-            if (ActiveGraph == GraphType.Item)
+            if (ActiveGraph == ProfilerGraph.ItemUsagePerThread)
                 return this.itemGraphZoomPercent;
             else
                 return this.threadGraphZoomPercent;
@@ -936,7 +936,7 @@ namespace NationalInstruments.TestStand.Profiler
 
         CheckBox ActiveAutoFitCheckBox()
         {
-            if (ActiveGraph== GraphType.Item)
+            if (ActiveGraph== ProfilerGraph.ItemUsagePerThread)
                 return itemGraphZoomAutoFitCheckBox;
             else
                 return threadGraphZoomAutoFitCheckBox;

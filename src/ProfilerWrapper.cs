@@ -7,6 +7,7 @@ using Microsoft.Win32;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.Utility;
 using mscoree;
+using Thread = System.Threading.Thread;
 
 namespace NationalInstruments.TestStand.Profiler
 {
@@ -123,7 +124,8 @@ namespace NationalInstruments.TestStand.Profiler
 							{
 								host.CloseEnum(enumHandle);
 							}
-							Marshal.ReleaseComObject(host);
+							if (Marshal.IsComObject(host))
+								Marshal.ReleaseComObject(host);
 						}
 
 						// Creation happens in the finally block after the COM host is released, so
@@ -220,11 +222,10 @@ namespace NationalInstruments.TestStand.Profiler
 			while (true)
 			{
 				// This lock is a new local object, so it excludes no other thread. The loop only
-				// polls until ThreadProc assigns sProfiler, and it never ends if that never
-				// happens.
+				// polls until ThreadProc assigns sProfiler or its thread ends.
 				lock (createThreadlock)
 				{
-					if (sProfiler != null)
+					if (sProfiler != null || !sProfilerThread.IsAlive)
 					{
 						// success
 						break;

@@ -68,7 +68,7 @@ namespace NationalInstruments.TestStand.Profiler
 			listView.SetVirtualListSize(EventAnalyzer.Threads.Count,
 				(updateFlags == UpdateFlags.AllDataChanged) || (updateFlags == UpdateFlags.NewDataAppended));
 			// Repaint on any change so cells are fetched again through GetColumnText.
-			if (updateFlags != UpdateFlags.NothingChanged) listView.Invalidate();
+			if (updateFlags != UpdateFlags.NoChange) listView.Invalidate();
 		}
 
 

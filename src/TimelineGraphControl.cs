@@ -1079,7 +1079,7 @@ namespace NationalInstruments.TestStand.Profiler
 			{
 				double currentTimestamp = ((IEngine)EngineSingleton.Engine).SecondsSinceStart;
 
-				if (updateFlags != UpdateFlags.NoDataChanged)
+				if (updateFlags != UpdateFlags.NoChange)
 				{
 					// The right and bottom edge states are read before resizing, so a view that
 					// was following the growing end of the data keeps following it. In FitToWindow
