@@ -305,6 +305,10 @@ namespace NationalInstruments.TestStand.Interop.API
 
 		void DispatchLoop()
 		{
+			try { DispatchLoop2(); } catch (Exception e) { Console.Error.WriteLine("DIAG dispatcher died: " + e); }
+		}
+		void DispatchLoop2()
+		{
 			while (true)
 			{
 				UIMessage message;

@@ -50,5 +50,112 @@ namespace Profiler.Tests
 				Assert.Equal(f.Execution.Id, f.Analyzer.Executions.Single().Id);
 			}
 		}
+	
+		[Fact]
+		public void ClearMarkerEmptiesTheDataAndLaterActionsStillArrive()
+		{
+			using (var f = new Fixture())
+			{
+				f.Step(f.Main, "Before", ProfilerStates.ProfilerStateStep);
+				f.Step(f.Main, "Before", ProfilerStates.ProfilerComplete);
+				f.Flush(clear: true);
+				Assert.Empty(f.Analyzer.RawActionRecords);
+				Assert.Empty(f.Analyzer.Operations);
+
+				f.Step(f.Main, "After", ProfilerStates.ProfilerStateStep);
+				f.Flush();
+				Assert.Equal("After", f.Analyzer.Operations.Single().ItemRecord.BaseName);
+			}
+		}
+
+		[Fact]
+		public void SavedProfileReadsBackAsTheSameRecords()
+		{
+			string path = System.IO.Path.GetTempFileName();
+			const string quotedName = "Say \"hi\"\n\tnow";
+			using (var f = new Fixture())
+			{
+				f.Step(f.Main, quotedName, ProfilerStates.ProfilerStateStep); Pause();
+				f.Log("Lock", f.Worker, "L1", ProfilerStates.ProfilerBlocked); Pause();
+				f.Log("Lock", f.Worker, "L1", ProfilerStates.ProfilerUsingResource); Pause();
+				f.Log("Lock", f.Worker, "L1", ProfilerStates.ProfilerComplete);
+				f.Step(f.Main, quotedName, ProfilerStates.ProfilerComplete);
+				f.Flush();
+				f.Analyzer.Save(path);
+				var saved = Describe(f.Analyzer);
+
+				using (var g = new Fixture())
+				{
+					g.Component.DataCollectionEnabled = false;
+					g.Analyzer.Load(path);
+					g.Flush();
+					Assert.Equal(saved, Describe(g.Analyzer));
+					Assert.Equal(quotedName, g.Operation(quotedName).ItemRecord.BaseName);
+				}
+			}
+			System.IO.File.Delete(path);
+		}
+
+		static string[] Describe(EventAnalyzer analyzer)
+		{
+			return analyzer.Operations.Select(o => string.Join("|", o.ItemRecord.ItemName, o.ThreadRecord.UniqueThreadId, o.ThreadRecord.ExecutionRecord.Id,
+				o.StartTime.ToString("R"), o.EndTime.ToString("R"), o.TimeBlocked.ToString("R"), o.TimeInUse.ToString("R"), o.Complete)).ToArray();
+		}
+
+		[Fact]
+		public void MechanismNamesAreExactAndOthersAreCustom()
+		{
+			Assert.Equal(MechanismFlags.Lock, EventCracker.GetMechanismFlag("Lock"));
+			Assert.Equal(MechanismFlags.BatchSynchronization, EventCracker.GetMechanismFlag("BatchSynchronization"));
+			Assert.Equal(MechanismFlags.StepTypeModule, EventCracker.GetMechanismFlag("StepTypeModule"));
+			Assert.Equal(MechanismFlags.Suspension, EventCracker.GetMechanismFlag("Suspension"));
+			Assert.Equal(MechanismFlags.Custom, EventCracker.GetMechanismFlag("lock"));
+			Assert.Equal(MechanismFlags.Custom, EventCracker.GetMechanismFlag("MyTool"));
+		}
+
+		[Fact]
+		public void PackedPropertiesRejectMalformedTextAndKeepEscapedValues()
+		{
+			var engine = new Engine();
+			var message = engine.NewOutputMessage("", engine.ProfilerOutputMessageCategoryName, OutputMessageSeverityTypes.OutputMessageSeverity_Information, null);
+			var po = message.AsPropertyObject();
+			po.SetValString("Profiler.PackedProperties", 1, "Name = a = b\nState = 3");
+			var packed = new PackedProperties(po);
+			Assert.Equal("a = b", packed.GetString("Name"));
+			packed.SetString("Name", "x\"y\nz");
+			packed.Serialize(po);
+			Assert.DoesNotContain("x\"y\nz", po.GetValString("Profiler.PackedProperties", 0));
+			Assert.Equal("x\"y\nz", new PackedProperties(po).GetString("Name"));
+
+			po.SetValString("Profiler.PackedProperties", 0, "Name = a\nName = b");
+			Assert.ThrowsAny<System.ArgumentException>(() => new PackedProperties(po));
+			po.SetValString("Profiler.PackedProperties", 0, "Name=a");
+			Assert.ThrowsAny<System.Exception>(() => new PackedProperties(po));
+		}
+
+		[Fact]
+		public void EventCountAndDurationLimitsDropTheOldestEvents()
+		{
+			using (var f = new Fixture())
+			{
+				f.Component.LimitNumberOfEvents = true;
+				f.Component.NumberOfEventsLimit = 3;
+				for (int i = 0; i < 5; i++)
+					f.Step(f.Main, "S" + i, ProfilerStates.ProfilerStateStep);
+				f.Flush();
+				// Records are trimmed on the tick after the one that analyzed them.
+				f.Component.DoUpdate(true);
+				Assert.Equal(new[] { "S2", "S3", "S4" }, f.Analyzer.RawActionRecords.Select(a => a.ItemName));
+
+				f.Component.LimitNumberOfEvents = false;
+				f.Component.LimitProfilerDuration = true;
+				f.Component.ProfilerDurationLimit = 0.3;
+				System.Threading.Thread.Sleep(400);
+				f.Step(f.Main, "Late", ProfilerStates.ProfilerStateStep);
+				f.Flush();
+				f.Component.DoUpdate(true);
+				Assert.Equal("Late", f.Analyzer.RawActionRecords.Single().ItemName);
+			}
+		}
 	}
 }
