@@ -265,7 +265,8 @@ namespace NationalInstruments.TestStand.Interop.API
 		// ---- queue and delivery ----
 
 		public void RegisterSink(UIMessageSink sink) { lock (mLock) mSinks.Add(sink); }
-		public void UnregisterSink(UIMessageSink sink) { lock (mLock) mSinks.Remove(sink); }
+		/// <summary>By reference: a proxy into an unloaded domain cannot answer Equals.</summary>
+		public void UnregisterSink(UIMessageSink sink) { lock (mLock) mSinks.RemoveAll(s => ReferenceEquals(s, sink)); }
 
 		public void Post(OutputMessage message)
 		{
@@ -305,10 +306,6 @@ namespace NationalInstruments.TestStand.Interop.API
 
 		void DispatchLoop()
 		{
-			try { DispatchLoop2(); } catch (Exception e) { Console.Error.WriteLine("DIAG dispatcher died: " + e); }
-		}
-		void DispatchLoop2()
-		{
 			while (true)
 			{
 				UIMessage message;
@@ -334,6 +331,10 @@ namespace NationalInstruments.TestStand.Interop.API
 				try
 				{
 					Deliver(message);
+				}
+				catch (Exception e)
+				{
+					Console.Error.WriteLine("UI message delivery failed: " + e);
 				}
 				finally
 				{
