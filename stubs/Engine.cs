@@ -37,7 +37,6 @@ namespace NationalInstruments.TestStand.Interop.API
 	public enum InternalOptions
 	{
 		InternalOptionAppMgr = 1,
-		OptApplicationMgr = 1,
 	}
 
 	public enum PropertyObjectFileTypes { PropertyObjectFileTypeXML = 0 }
