@@ -293,7 +293,12 @@ namespace NationalInstruments.TestStand.Profiler
 		{
 			foreach (ColumnHeader colHeader in Columns)
 			{
-				colHeader.AutoResize(columnHeaderAutoResizeStyle);
+				// Mono defers AutoResize until the handle exists and then walks the items, which a
+				// virtual list refuses; the header text is measured here instead.
+				if (columnHeaderAutoResizeStyle == ColumnHeaderAutoResizeStyle.HeaderSize)
+					colHeader.Width = TextRenderer.MeasureText(colHeader.Text, Font).Width + 16;
+				else
+					colHeader.AutoResize(columnHeaderAutoResizeStyle);
 			}
 		}
 
