@@ -134,6 +134,8 @@ namespace NationalInstruments.TestStand.Profiler
 						{
 							AppDomainSetup setup = new AppDomainSetup();
 							setup.LoaderOptimization = LoaderOptimization.MultiDomain;
+							// The profiler's own directory, where its dependencies lie, even when the host's is elsewhere.
+							setup.ApplicationBase = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 							profilerDomain = AppDomain.CreateDomain(cProfilerAppDomainFriendlyName, null, setup);
 						}
 					}
