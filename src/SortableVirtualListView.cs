@@ -151,6 +151,11 @@ namespace NationalInstruments.TestStand.Profiler
 		/// </summary>
 		public GetColumnText OptimizedGetColumnText;
 
+		/// <summary>
+		/// Kept here: Mono's ListView sorts its items when given a sorter, which a virtual list refuses.
+		/// </summary>
+		public new System.Collections.IComparer ListViewItemSorter { get; set; }
+
 		ProfilerBaseControl mProfilerBaseControl;
 		ListSelection<object> mSavedSelection = new ListSelection<object>(null);
 		ListSelection mListSelection;
