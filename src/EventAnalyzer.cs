@@ -1113,8 +1113,8 @@ namespace NationalInstruments.TestStand.Profiler
             // Save the information before clearing the analyzer data
             List<ActionRecord> unfilteredActionRecords = RawActionRecords;
 
-            // With no visible existing events these are infinite, so the adjustment comes out
-            // infinite or NaN.
+            // With no visible existing events these are infinite, and the new records keep their
+            // times.
             double startOfExistingRecords = FirstEventTimeInSeconds;
             double endOfExistingRecords = LastEventTimeInSeconds;
             double startOfNewRecords, endOfNewRecords;
@@ -1131,7 +1131,7 @@ namespace NationalInstruments.TestStand.Profiler
             else if (mergeTimeOptions == MergeTimeOptions.Overlap)
                 timeAdjustmentInSeconds = startOfExistingRecords - startOfNewRecords;
 
-            if (timeAdjustmentInSeconds != 0.0)
+            if (timeAdjustmentInSeconds != 0.0 && !double.IsInfinity(startOfExistingRecords))
             {
                 // The new records are changed in place, so the caller's list also sees the shifted
                 // times.

@@ -260,6 +260,9 @@ namespace Profiler.Tests
 			OnUiThread(host =>
 			{
 				host.LogScenario();
+				// A graph copies its picture, not text.
+				var graph = host.View<ItemUsagePerThreadControl>();
+				Assert.Equal(string.Empty, graph.IEditMenu.Copy());
 				var operations = host.View<OperationsControl>();
 				var list = List(operations);
 				list.SelectedIndices.Add(0);
@@ -284,8 +287,9 @@ namespace Profiler.Tests
 				List(summary).SelectedIndices.Add(3);
 				host.Pump();
 				Assert.Equal("Statistic\tValue" + Environment.NewLine + "Items\t3" + Environment.NewLine + "Operations\t4", summary.IEditMenu.Copy());
+
 			},
-			() => new OperationsControl(), () => new SummaryControl());
+			() => new OperationsControl(), () => new SummaryControl(), () => new ItemUsagePerThreadControl());
 		}
 
 		[Fact]
