@@ -14,8 +14,7 @@ namespace NationalInstruments.TestStand.Profiler
 			try
 			{
 				Profiler profiler = new Profiler();
-				// The handle must exist before other threads Invoke on the form.
-				profiler.NonStaticProfilerForm.CreateControl();
+				// Reading the handle creates it; it must exist before other threads Invoke on the form.
 				IntPtr handle = profiler.NonStaticProfilerForm.Handle;
 				// The caller holds sProfilerSingletonLock while it polls for this.
 				sProfiler = profiler;
