@@ -113,8 +113,8 @@ namespace NationalInstruments.TestStand.Profiler
             listView.SetColumnSortType(9, ListViewColumnSortType.Decimal);
             listView.SetColumnSortType(10, ListViewColumnSortType.Decimal);
             listView.SetColumnSortType(11, ListViewColumnSortType.Decimal);
-            listView.SetColumnSortType(14, ListViewColumnSortType.Decimal);
-            listView.SetColumnSortType(18, ListViewColumnSortType.Decimal);
+            listView.SetColumnSortType(15, ListViewColumnSortType.Decimal);
+            listView.SetColumnSortType(19, ListViewColumnSortType.Decimal);
         }
 
         /// <summary>
