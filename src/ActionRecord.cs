@@ -158,6 +158,16 @@ namespace NationalInstruments.TestStand.Profiler
             EventCracker.SetUniqueThreadId(mPackedProperties, newUniqueId);
         }
 
+        /// <summary>
+        /// Like ChangeThreadUniqueId, for the name the action gives its thread.
+        /// </summary>
+        public void ChangeThreadDisplayName(string newDisplayName)
+        {
+            mHasThreadDisplayName = true;
+            mThreadDisplayName = newDisplayName;
+            EventCracker.SetThreadDisplayName(mPackedProperties, newDisplayName);
+        }
+
         public string ThreadId { get;set; }
         public string UniqueThreadId { get; set; }
         /// <summary>

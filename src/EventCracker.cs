@@ -188,6 +188,11 @@ namespace NationalInstruments.TestStand.Profiler
             packedProperties.SetString(PackedProperties.sProfilerOutputMessageSubProperty_ThreadId, threadId);
         }
 
+        public static void SetThreadDisplayName(PackedProperties packedProperties, string threadDisplayName)
+        {
+            packedProperties.SetString(PackedProperties.sProfilerOutputMessageSubProperty_ThreadDisplayName, threadDisplayName);
+        }
+
         public static string GetMechanism(PackedProperties packedProperties)
         {
             return packedProperties.GetString(PackedProperties.sProfilerOutputMessageSubProperty_ProfilerMechanism);

@@ -826,22 +826,22 @@ namespace NationalInstruments.TestStand.Profiler
 
             foreach (ThreadRecord threadRecord in EventAnalyzer.Threads)
             {
-                shortIdsStillInUse.Add(threadRecord.UniqueThreadId);
+                shortIdsStillInUse.Add(threadRecord.Id);
             }
 
             foreach (ActionRecord actionRecord in actionRecords)
             {
                 if (!mapOfThreadIdsToNewValues.ContainsKey(actionRecord.UniqueThreadId)) // only handle each once
                 {
-                    string newUniqueThreadId;
+                    string newShortId;
                     do
                     {
-                        newUniqueThreadId = ActionRecord.ChangeUniqueThreadIdShortId(actionRecord.UniqueThreadId, counter.ToString());
+                        newShortId = counter.ToString();
                         counter++;
-                    } while (shortIdsStillInUse.Contains(newUniqueThreadId));
-                    shortIdsStillInUse.Add(newUniqueThreadId);
+                    } while (shortIdsStillInUse.Contains(newShortId));
+                    shortIdsStillInUse.Add(newShortId);
 
-                    mapOfThreadIdsToNewValues[actionRecord.UniqueThreadId] = newUniqueThreadId;
+                    mapOfThreadIdsToNewValues[actionRecord.UniqueThreadId] = ActionRecord.ChangeUniqueThreadIdShortId(actionRecord.UniqueThreadId, newShortId);
                 }
             }
 

@@ -368,10 +368,14 @@ namespace Profiler.Tests
 				Assert.Equal(w.Analyzer.Operations.Take(4).Max(o => o.EndTime), merged.Min(o => o.StartTime));
 				Assert.All(merged, o => Assert.DoesNotContain(o.ThreadRecord.UniqueThreadId, new[] { w.Main.UniqueThreadId, w.Worker.UniqueThreadId }));
 				Assert.Equal(4, w.Analyzer.Threads.Count);
+				// Again: new threads, not the ones the last merge made.
+				w.Click("mergeMenuItem", d => { Find<CheckBox>(d, "moveToUniqueThreadsCheckBox").Checked = true; Press(d, "okButton"); });
+				w.Flush();
+				Assert.Equal(6, w.Analyzer.Threads.Count);
 
 				w.Click("mergeMenuItem", d => Press(d, "cancelButton"));
 				w.Flush();
-				Assert.Equal(8, w.Analyzer.Operations.Count);
+				Assert.Equal(12, w.Analyzer.Operations.Count);
 			});
 		}
 
@@ -401,6 +405,23 @@ namespace Profiler.Tests
 				Assert.All(pair, o => Assert.DoesNotContain(o.ThreadRecord.UniqueThreadId, new[] { w.Main.UniqueThreadId, w.Worker.UniqueThreadId }));
 				Assert.NotEqual(pair[0].ThreadRecord, pair[1].ThreadRecord);
 				Assert.Equal(w.Worker.UniqueThreadId, w.Analyzer.Operations[w.Index("U")].ThreadRecord.UniqueThreadId);
+
+				// After a Load, the diff of the two new threads makes two more.
+				string path = w.Temp(".prof");
+				w.Form.SaveProfile(path);
+				w.Form.LoadProfile(path);
+				w.Flush();
+				var before = w.Analyzer.Threads.Select(t => t.Id).ToList();
+				w.Component.ThreadSelection.SelectionIndices = pair.Select(o => before.IndexOf(o.ThreadRecord.UniqueThreadId.Split('|')[0])).ToList();
+				w.Click("diffSelectedThreadsToolStripMenuItem", d =>
+				{
+					Find<CheckBox>(d, "moveToUniqueThreadsCheckBox").Checked = true;
+					Press(d, "okButton");
+				}, Answer(DialogResult.OK, "1 pairs"));
+				w.Flush();
+				pair = w.Analyzer.Operations.Where(o => o.ItemRecord.BaseName == "S").ToList();
+				Assert.All(pair, o => Assert.DoesNotContain(o.ThreadRecord.Id, before));
+				Assert.NotEqual(pair[0].ThreadRecord, pair[1].ThreadRecord);
 			});
 		}
 
@@ -431,6 +452,10 @@ namespace Profiler.Tests
 				move("C", 0, "cancelButton");
 				Assert.Equal(w.Worker.UniqueThreadId, threadOf("C"));
 				Assert.Equal(2, w.Analyzer.Threads.Count);
+				Assert.Equal("Worker", w.Analyzer.Threads.Single(t => t.UniqueThreadId == w.Worker.UniqueThreadId).DisplayName);
+
+				move("C", 0, "okButton");
+				Assert.Equal(3, w.Analyzer.Threads.Count);
 			});
 		}
 

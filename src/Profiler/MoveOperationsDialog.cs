@@ -47,7 +47,12 @@ namespace Profiler
 
 			string target = threadIndex > 0 ? mThreads[threadIndex - 1].UniqueThreadId : actions[0].UniqueThreadId;
 			foreach (ActionRecord action in actions)
+			{
 				action.ChangeThreadUniqueId(target);
+				// The target thread keeps its own name, which comes from its earliest event.
+				if (threadIndex > 0)
+					action.ChangeThreadDisplayName(mThreads[threadIndex - 1].DisplayName);
+			}
 			if (threadIndex == 0)
 				mProfilerComponent.UniquifyThreadNamesAndIds(actions);
 
