@@ -103,10 +103,9 @@ namespace NationalInstruments.TestStand.Profiler
                 System.Drawing.Bitmap graphImage = mGraphControl.GetGraphImage();
                 if (graphImage != null)
                 {
+                    // The bitmap is not disposed: a clipboard may keep the object itself. Copy
+                    // always returns empty text because the result is an image.
                     System.Windows.Forms.Clipboard.SetImage(graphImage);
-                    // The bitmap is disposed once it is on the clipboard. Copy always returns
-                    // empty text because the result is an image.
-                    graphImage.Dispose();
                 }
             }
             return string.Empty;

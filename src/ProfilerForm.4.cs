@@ -1391,9 +1391,8 @@ namespace NationalInstruments.TestStand.Profiler
 			// zoomInToolStripMenuItem
 			//
 			this.zoomInToolStripMenuItem.Name = "zoomInToolStripMenuItem";
-			// ShortcutKeyDisplayString only shows the text. No ShortcutKeys value is set, so Ctrl
-			// + and Ctrl - have to be handled by key processing elsewhere.
 			this.zoomInToolStripMenuItem.ShortcutKeyDisplayString = "Ctrl +";
+			this.zoomInToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Oemplus | System.Windows.Forms.Keys.Control)));
 			this.zoomInToolStripMenuItem.Size = new System.Drawing.Size(260, 22);
 			this.zoomInToolStripMenuItem.Text = "ZOOM_IN";
 			this.zoomInToolStripMenuItem.Click += new System.EventHandler(this.zoomInToolStripMenuItem_Click);
@@ -1402,6 +1401,7 @@ namespace NationalInstruments.TestStand.Profiler
 			//
 			this.zoomOutToolStripMenuItem.Name = "zoomOutToolStripMenuItem";
 			this.zoomOutToolStripMenuItem.ShortcutKeyDisplayString = "Ctrl -";
+			this.zoomOutToolStripMenuItem.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.OemMinus | System.Windows.Forms.Keys.Control)));
 			this.zoomOutToolStripMenuItem.Size = new System.Drawing.Size(260, 22);
 			this.zoomOutToolStripMenuItem.Text = "ZOOM_OUT";
 			this.zoomOutToolStripMenuItem.Click += new System.EventHandler(this.zoomOutToolStripMenuItem_Click);

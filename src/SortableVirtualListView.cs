@@ -466,6 +466,16 @@ namespace NationalInstruments.TestStand.Profiler
 		private delegate void DeferredSelectedIndexChangedDelegate();
 
 		/// <summary>
+		/// A virtual list ignores a selection added before its handle exists, so the connected
+		/// selection is applied again once the list can show it.
+		/// </summary>
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			base.OnHandleCreated(e);
+			BeginInvoke(new MethodInvoker(ConnectedSelectionChanged));
+		}
+
+		/// <summary>
 		/// Runs after the queued message burst, so the connected selection is updated once with the
 		/// final state of the list.
 		/// </summary>
@@ -475,6 +485,9 @@ namespace NationalInstruments.TestStand.Profiler
 			{
 				mDeferredSelectedIndexChangedCallbackPending = false;
 				mIgnoreConnectedSelectionEvents = true;
+				// Mono's list view sends no LVN_ITEMCHANGED, so the focused row is handed on here.
+				if (FocusedItem != null && FocusedItem.Index != LastFocusIndex)
+					OnFocusedItemChanged(FocusedItem.Index);
 				mListSelection.SetSelectionByListView(this);
 			}
 			finally

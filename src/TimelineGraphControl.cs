@@ -972,7 +972,7 @@ namespace NationalInstruments.TestStand.Profiler
 
 			if (hScrollBar.LargeChange < cScrollRange)
 			{
-				int diff = e.NewValue - e.OldValue;
+				int diff = e.NewValue - hScrollBar.Value;
 				if (diff != 0)
 				{
 					double range = cScrollRange - hScrollBar.LargeChange;

@@ -106,6 +106,9 @@ namespace NationalInstruments.TestStand.TSUtils
 	{
 		const double cLimit = 100000;
 		double mDx, mDy;
+		Graphics mClipGraphics;
+		Region mClipBefore;
+		DoubleRectangle mClip;
 
 		public delegate bool WMKeyDownHandler(ref Message m);
 
@@ -138,8 +141,8 @@ namespace NationalInstruments.TestStand.TSUtils
 			return new DoublePoint(screen.X - origin.X, screen.Y - origin.Y);
 		}
 
-		public void TranslateTransform(double dx, double dy) { mDx += dx; mDy += dy; }
-		public void ResetTransform() { mDx = 0; mDy = 0; }
+		public void TranslateTransform(double dx, double dy) { mDx += dx; mDy += dy; Clip(); }
+		public void ResetTransform() { mDx = 0; mDy = 0; mClipGraphics = null; }
 
 		public void FillRectangle(Graphics g, Brush brush, DoubleRectangle r)
 		{
@@ -182,10 +185,24 @@ namespace NationalInstruments.TestStand.TSUtils
 			}
 		}
 
+		/// <summary>
+		/// r is in document coordinates: a translation that follows moves the clip with it, until
+		/// ResetTransform.
+		/// </summary>
 		public void IntersectClip(Graphics g, DoubleRectangle r)
 		{
-			RectangleF f = ToDevice(r);
-			g.IntersectClip(new RectangleF(f.X, f.Y, Math.Max(0, f.Width), Math.Max(0, f.Height)));
+			mClipGraphics = g;
+			mClipBefore = g.Clip;
+			mClip = r;
+			Clip();
+		}
+
+		void Clip()
+		{
+			if (mClipGraphics == null) return;
+			RectangleF f = ToDevice(mClip);
+			mClipGraphics.Clip = mClipBefore;
+			mClipGraphics.IntersectClip(new RectangleF(f.X, f.Y, Math.Max(0, f.Width), Math.Max(0, f.Height)));
 		}
 
 		/// <summary>Blend of fraction parts of a and (1 - fraction) parts of b.</summary>

@@ -138,6 +138,16 @@ namespace Profiler.Tests
 				.Select(i => list.Items[i].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()).ToArray();
 		}
 
+		/// <summary>A left click on a row, given to the part of Mono's list view that shows the rows.</summary>
+		static void ClickRow(ListView list, int row)
+		{
+			var items = typeof(ListView).GetField("item_control", Hidden).GetValue(list);
+			var bounds = list.GetItemRect(row);
+			var args = new MouseEventArgs(MouseButtons.Left, 1, bounds.X + 5, bounds.Y + 3, 0);
+			typeof(Control).GetMethod("OnMouseDown", Hidden).Invoke(items, new object[] { args });
+			typeof(Control).GetMethod("OnMouseUp", Hidden).Invoke(items, new object[] { args });
+		}
+
 		static string[] Column(Control view, int column) { return Rows(view).Select(r => r[column]).ToArray(); }
 
 		static string[] Row(Control view, int column, string key) { return Rows(view).Single(r => r[column] == key); }
@@ -263,6 +273,7 @@ namespace Profiler.Tests
 				// A graph copies its picture, not text.
 				var graph = host.View<ItemUsagePerThreadControl>();
 				Assert.Equal(string.Empty, graph.IEditMenu.Copy());
+				Assert.True(Clipboard.ContainsImage());
 				var operations = host.View<OperationsControl>();
 				var list = List(operations);
 				list.SelectedIndices.Add(0);
@@ -362,6 +373,13 @@ namespace Profiler.Tests
 				var view = ViewRectangle(graph);
 				Assert.InRange(bar.ActualWidth, 0.98 * view.Width - 1, 0.98 * view.Width + 1);
 				Assert.True(bar.X >= view.X && bar.Right <= view.Right, bar + " outside " + view);
+				// The scrolled view draws the bar where it shows.
+				var surface = graph.Controls.OfType<DrawingSurface>().Single();
+				using (var picture = new System.Drawing.Bitmap(surface.Width, surface.Height))
+				{
+					surface.DrawToBitmap(picture, new System.Drawing.Rectangle(0, 0, surface.Width, surface.Height));
+					Assert.NotEqual(surface.BackColor.ToArgb(), picture.GetPixel((int)(bar.X - view.X) + 3, (int)(bar.Y - view.Y) + 3).ToArgb());
+				}
 			},
 			() => new ItemUsagePerThreadControl());
 		}
@@ -398,9 +416,10 @@ namespace Profiler.Tests
 				// A row selected in the table is selected in the graph, which redraws to show it.
 				int paints = 0;
 				graph.Controls.OfType<DrawingSurface>().Single().Paint += (s, e) => paints++;
-				List(operations).SelectedIndices.Add(Array.IndexOf(Column(operations, 3), "Alpha"));
+				ClickRow(List(operations), Array.IndexOf(Column(operations, 3), "Alpha"));
 				host.Pump();
 				Assert.Equal(new[] { host.Operation("Alpha", "Worker") }, component.OperationSelection.SelectionIndices);
+				Assert.Equal(host.Operation("Alpha", "Worker"), component.OperationSelection.FocusIndex);
 				Assert.True(paints > 0, "the graph did not redraw the new selection");
 			},
 			() => new ItemUsagePerThreadControl(), () => new OperationsControl(), () => new ThreadsControl());

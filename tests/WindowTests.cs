@@ -570,8 +570,13 @@ namespace Profiler.Tests
 			{
 				w.LogScenario();
 				var c = w.Component;
+				int main = w.Analyzer.Threads.FindIndex(t => t.DisplayName == "Main");
+				c.ThreadSelection.SelectionIndices = new List<int> { main };
+				// The table shows the selection made before it was first shown.
+				w.Form.ActiveTable = ProfilerTable.Threads;
+				Pump();
+				Assert.Equal(new[] { main }, w.Get<Control>("threadsControl").Controls.OfType<SortableVirtualListView>().Single().SelectedIndices.Cast<int>());
 				w.Focus(ProfilerTable.Threads);
-				c.ThreadSelection.SelectionIndices = new List<int> { w.Analyzer.Threads.FindIndex(t => t.DisplayName == "Main") };
 				c.OperationSelection.SelectionIndices = new List<int> { w.Index("Gamma") };
 				w.Click("selectOperationsMenuItem");
 				Assert.Equal(new[] { w.Index("Beta", "Main") }, c.OperationSelection.SelectionIndices);
