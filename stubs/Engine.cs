@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Windows.Forms;
 using NationalInstruments.TestStand.Interop.UI;
 
 namespace NationalInstruments.TestStand.Interop.API
@@ -138,10 +139,13 @@ namespace NationalInstruments.TestStand.Interop.API
 
 		public PropertyObjectFile NewPropertyObjectFile(PropertyObjectFileTypes fileType) { return new PropertyObjectFile(); }
 
-		// Headless stand-ins for the host's dialogs: answers come from the host-side settings below.
+		// The host's dialogs: the answer set beforehand through the host-side settings below, else the
+		// Windows Forms dialog, modal on the calling thread. A box with a default button (the caller
+		// reads the answer) has OK (1) and Cancel (2).
 		public int DisplayMessageBox(string title, string text, MsgBoxTypes type, int options, int defaultButton)
 		{
-			return mCore.ShowMessageBox(title, text);
+			int? answer = mCore.ShowMessageBox(title, text);
+			return answer ?? (int)MessageBox.Show(text, title, defaultButton > 0 ? MessageBoxButtons.OKCancel : MessageBoxButtons.OK);
 		}
 
 		public void DisplayHelpTopic(int topicId, string helpFile, string reserved1, string reserved2, string reserved3, string reserved4)
@@ -158,9 +162,20 @@ namespace NationalInstruments.TestStand.Interop.API
 			int options, string defaultExtension, int win32Flags, string filter, object reserved, ref object fileExtensions, ref object selectedExtension)
 		{
 			string answer = mCore.FileDialogAnswer;
-			selectedPaths = answer == null ? new string[0] : new[] { answer };
-			absolutePaths = answer == null ? new string[0] : new[] { answer };
-			return answer != null;
+			if (answer == null)
+			{
+				// Win32 OFN_FILEMUSTEXIST asks for an open dialog.
+				using (FileDialog dialog = (win32Flags & 0x1000) != 0 ? (FileDialog)new OpenFileDialog() : new SaveFileDialog())
+				{
+					dialog.Title = title;
+					dialog.Filter = filter;
+					dialog.DefaultExt = defaultExtension;
+					answer = dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : "";
+				}
+			}
+			selectedPaths = answer == "" ? new string[0] : new[] { answer };
+			absolutePaths = answer == "" ? new string[0] : new[] { answer };
+			return answer != "";
 		}
 
 		public bool DisplayFileDialog(string title, string okText, string initialPath, out string[] selectedPaths, out string[] absolutePaths,
@@ -176,11 +191,11 @@ namespace NationalInstruments.TestStand.Interop.API
 		/// Returns after delivery when msg.IsSynchronous.</summary>
 		public void PostUIMessage(UIMessage msg) { mCore.PostUIMessage(msg); }
 
-		/// <summary>Answer DisplayMessageBox returns (default 1).</summary>
-		public int MessageBoxAnswer { get { return mCore.MessageBoxAnswer; } set { mCore.MessageBoxAnswer = value; } }
+		/// <summary>Answer DisplayMessageBox returns; null (default) shows the box.</summary>
+		public int? MessageBoxAnswer { get { return mCore.MessageBoxAnswer; } set { mCore.MessageBoxAnswer = value; } }
 		/// <summary>Title and text of the last DisplayMessageBox call, separated by a newline; null if none.</summary>
 		public string LastMessageBoxText { get { return mCore.LastMessageBoxText; } }
-		/// <summary>Path DisplayFileDialog accepts; null cancels (default).</summary>
+		/// <summary>Path DisplayFileDialog accepts; "" cancels; null (default) shows the dialog.</summary>
 		public string FileDialogAnswer { get { return mCore.FileDialogAnswer; } set { mCore.FileDialogAnswer = value; } }
 		/// <summary>Topic id of the last DisplayHelpTopic call; -1 if none.</summary>
 		public int LastHelpTopicId { get { return mCore.LastHelpTopicId; } }

@@ -103,7 +103,7 @@ namespace NationalInstruments.TestStand.Interop.API
 		int mGCInterval = 5000;
 		int mCaptureLength = -1;
 		string mLastMessageBoxText;
-		int mMessageBoxAnswer = 1;
+		int? mMessageBoxAnswer;
 		string mFileDialogAnswer;
 		int mLastHelpTopicId = -1;
 		string mLastViewerPath;
@@ -147,7 +147,8 @@ namespace NationalInstruments.TestStand.Interop.API
 
 		public int NextThreadId() { return Interlocked.Increment(ref mNextThreadId); }
 
-		public int ShowMessageBox(string title, string text)
+		/// <summary>Records the box; returns the answer set beforehand, null if none.</summary>
+		public int? ShowMessageBox(string title, string text)
 		{
 			lock (mLock)
 			{
@@ -157,7 +158,7 @@ namespace NationalInstruments.TestStand.Interop.API
 		}
 
 		public string LastMessageBoxText { get { lock (mLock) return mLastMessageBoxText; } }
-		public int MessageBoxAnswer { get { lock (mLock) return mMessageBoxAnswer; } set { lock (mLock) mMessageBoxAnswer = value; } }
+		public int? MessageBoxAnswer { get { lock (mLock) return mMessageBoxAnswer; } set { lock (mLock) mMessageBoxAnswer = value; } }
 		public string FileDialogAnswer { get { lock (mLock) return mFileDialogAnswer; } set { lock (mLock) mFileDialogAnswer = value; } }
 		public int LastHelpTopicId { get { lock (mLock) return mLastHelpTopicId; } set { lock (mLock) mLastHelpTopicId = value; } }
 		public string LastExternalViewerPath { get { lock (mLock) return mLastViewerPath; } set { lock (mLock) mLastViewerPath = value; } }

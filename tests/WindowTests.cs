@@ -93,6 +93,8 @@ namespace Profiler.Tests
 
 			public Win()
 			{
+				Engine.MessageBoxAnswer = 1;  // answers, not dialogs
+				Engine.FileDialogAnswer = "";
 				Execution = new Execution(++sExecutionId, "Win" + sExecutionId);
 				Main = Execution.AddThread("Main");
 				Worker = Execution.AddThread("Worker");
@@ -263,8 +265,6 @@ namespace Profiler.Tests
 				Engine.ProfilerOptions = 0;
 				for (int i = 0; i < Engine.NumAdapters; i++)
 					Engine.SetModuleProfiling(Engine.GetAdapter(i).KeyName, true);
-				Engine.MessageBoxAnswer = 1;
-				Engine.FileDialogAnswer = null;
 				mFiles.ForEach(File.Delete);
 			}
 		}
