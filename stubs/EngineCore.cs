@@ -228,6 +228,9 @@ namespace NationalInstruments.TestStand.Interop.API
 					addInt("TestSockets.Count", context.TestSocketCount);
 					addInt("TestSockets.MyIndex", context.TestSocketIndex);
 				}
+				addString("AdapterKeyName", context.AdapterKeyName);
+				if (context.FromProcessModel)
+					addString("FromProcessModel", "True");
 				if ((options & 128) == 0)
 					AddLocations(message, context);
 			}

@@ -88,6 +88,10 @@ namespace NationalInstruments.TestStand.Interop.API
 		/// <summary>Packed as TestSockets.Count / MyIndex when above 1.</summary>
 		public int TestSocketCount { get; set; }
 		public int TestSocketIndex { get; set; }
+		/// <summary>Key name of the adapter of the step's module (Adapter.KeyName); packed as AdapterKeyName when set.</summary>
+		public string AdapterKeyName { get; set; }
+		/// <summary>The sequence belongs to a process model; packed as FromProcessModel when true.</summary>
+		public bool FromProcessModel { get; set; }
 
 		public override object InitializeLifetimeService() { return null; }
 	}

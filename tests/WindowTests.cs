@@ -591,24 +591,28 @@ namespace Profiler.Tests
 		/// <summary>A module call of the adapter, on the thread.</summary>
 		static void LogModule(Win w, Thread thread, string name, string adapter)
 		{
-			foreach (var state in new[] { ProfilerStates.ProfilerStateStep, ProfilerStates.ProfilerComplete })
-			{
-				var message = w.Engine.LogProfilerAction("StepModule", "", thread.SequenceContext, thread.UniqueThreadId, thread.DisplayName, name, state, "Execute", 0.0, false, null);
-				var po = message.AsPropertyObject();
-				po.SetValString("Profiler.PackedProperties", 1, po.GetValString("Profiler.PackedProperties", 0) + "\nAdapterKeyName = " + adapter);
-				message.Post();
-			}
+			thread.SequenceContext.AdapterKeyName = adapter;
+			w.Log("StepModule", thread, name, ProfilerStates.ProfilerStateStep);
+			w.Log("StepModule", thread, name, ProfilerStates.ProfilerComplete);
+			thread.SequenceContext.AdapterKeyName = null;
 		}
 
 		[Fact]
-		public void MechanismAndAdapterFiltersHideOperationsAndShowingUncollectedDataAsksTheEngine()
+		public void MechanismAdapterAndProcessModelFiltersHideOperationsAndShowingUncollectedDataAsksTheEngine()
 		{
 			OnUiThread(w =>
 			{
 				w.LogScenario();
 				LogModule(w, w.Main, "Mod", "DotNet Adapter");
+				w.Main.SequenceContext.FromProcessModel = true;
+				w.Step(w.Main, "Model");
 				w.Flush();
 				Assert.Contains("Mod@Main", w.Operations());
+				Assert.DoesNotContain("Model@Main", w.Operations());
+				w.Click("showProcessModelsMenuItem");
+				w.Flush();
+				Assert.Contains("Model@Main", w.Operations());
+				w.Click("showProcessModelsMenuItem");
 				Func<ToolStripItem, bool> dotNet = i => i.Text == ".NET";
 				w.Click("showLocksMenuItem");
 				w.ClickIn("showCodeModulesSubMenuItem", dotNet);
