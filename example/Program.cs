@@ -1,7 +1,7 @@
 // Example host: plays the host engine's part with the stand-ins in stubs/. It opens the profiler
 // window, plays one short execution through the engine (three threads running steps, contending
-// for a lock and passing an item through a queue, one UUT, a break and a resume) and ends when
-// the window closes.
+// for a lock and passing an item through a queue, a code module in the .NET adapter, a step of the
+// process model, one UUT, a break and a resume) and ends when the window closes.
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.Interop.UI;
 using Thread = NationalInstruments.TestStand.Interop.API.Thread;
@@ -47,6 +47,11 @@ namespace Example
 				thread.SequenceContext.StepGroup = 1;
 			}
 
+			// A step of the process model: View > Show process models shows it.
+			main.SequenceContext.FromProcessModel = true;
+			Step(main, "Identify UUT", ProfilerStates.ProfilerState_Began);
+			Step(main, "Identify UUT", ProfilerStates.ProfilerState_Ended);
+			main.SequenceContext.FromProcessModel = false;
 			Post(UIMessageCodes.UIMsg_ModelState_Identified, execution, main, stringData: "SN-0001");
 			Post(UIMessageCodes.UIMsg_ModelState_BeginTesting, execution, main, activeXData: main.SequenceContext);
 			Step(main, "Initialize", ProfilerStates.ProfilerState_Began);
@@ -54,6 +59,15 @@ namespace Example
 			Step(main, "Start Workers", ProfilerStates.ProfilerState_Began);
 			Step(left, "Measure Left", ProfilerStates.ProfilerState_Began);
 			Step(right, "Measure Right", ProfilerStates.ProfilerState_Began);
+
+			// Left's step loads and executes its code module in the .NET adapter (View > Show code modules > .NET).
+			left.SequenceContext.AdapterKeyName = "DotNet Adapter";
+			foreach (string operation in new[] { "Load", "Execute" })
+			{
+				Log(left, "StepModule", "Measurements.dll", ProfilerStates.ProfilerState_Began, operation); Pause();
+				Log(left, "StepModule", "Measurements.dll", ProfilerStates.ProfilerState_Ended, operation);
+			}
+			left.SequenceContext.AdapterKeyName = null;
 
 			// Left takes the lock first; Right waits for it.
 			Log(left, "Lock", "Instrument", ProfilerStates.ProfilerBlocked);
