@@ -93,6 +93,8 @@ namespace Profiler.Tests
 
 			public Win()
 			{
+				Engine.MessageBoxAnswer = 1;  // answers, not dialogs
+				Engine.FileDialogAnswer = "";
 				Execution = new Execution(++sExecutionId, "Win" + sExecutionId);
 				Main = Execution.AddThread("Main");
 				Worker = Execution.AddThread("Worker");
@@ -263,8 +265,6 @@ namespace Profiler.Tests
 				Engine.ProfilerOptions = 0;
 				for (int i = 0; i < Engine.NumAdapters; i++)
 					Engine.SetModuleProfiling(Engine.GetAdapter(i).KeyName, true);
-				Engine.MessageBoxAnswer = 1;
-				Engine.FileDialogAnswer = null;
 				mFiles.ForEach(File.Delete);
 			}
 		}
@@ -596,24 +596,28 @@ namespace Profiler.Tests
 		/// <summary>A module call of the adapter, on the thread.</summary>
 		static void LogModule(Win w, Thread thread, string name, string adapter)
 		{
-			foreach (var state in new[] { ProfilerStates.ProfilerStateStep, ProfilerStates.ProfilerComplete })
-			{
-				var message = w.Engine.LogProfilerAction("StepModule", "", thread.SequenceContext, thread.UniqueThreadId, thread.DisplayName, name, state, "Execute", 0.0, false, null);
-				var po = message.AsPropertyObject();
-				po.SetValString("Profiler.PackedProperties", 1, po.GetValString("Profiler.PackedProperties", 0) + "\nAdapterKeyName = " + adapter);
-				message.Post();
-			}
+			thread.SequenceContext.AdapterKeyName = adapter;
+			w.Log("StepModule", thread, name, ProfilerStates.ProfilerStateStep);
+			w.Log("StepModule", thread, name, ProfilerStates.ProfilerComplete);
+			thread.SequenceContext.AdapterKeyName = null;
 		}
 
 		[Fact]
-		public void MechanismAndAdapterFiltersHideOperationsAndShowingUncollectedDataAsksTheEngine()
+		public void MechanismAdapterAndProcessModelFiltersHideOperationsAndShowingUncollectedDataAsksTheEngine()
 		{
 			OnUiThread(w =>
 			{
 				w.LogScenario();
 				LogModule(w, w.Main, "Mod", "DotNet Adapter");
+				w.Main.SequenceContext.FromProcessModel = true;
+				w.Step(w.Main, "Model");
 				w.Flush();
 				Assert.Contains("Mod@Main", w.Operations());
+				Assert.DoesNotContain("Model@Main", w.Operations());
+				w.Click("showProcessModelsMenuItem");
+				w.Flush();
+				Assert.Contains("Model@Main", w.Operations());
+				w.Click("showProcessModelsMenuItem");
 				Func<ToolStripItem, bool> dotNet = i => i.Text == ".NET";
 				w.Click("showLocksMenuItem");
 				w.ClickIn("showCodeModulesSubMenuItem", dotNet);
