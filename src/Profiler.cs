@@ -504,7 +504,7 @@ namespace NationalInstruments.TestStand.Profiler
 
 			// If analysis is on, not yet finished, and we're still receiving messages
 			// update the end time (not necessarily permanently).
-            if (Enabled && EventAnalyzer.IncompleteOperations.Count > 0)
+            if (Enabled && DataCollectionEnabled && EventAnalyzer.IncompleteOperations.Count > 0)
 			{
                 // The end time is temporary and is moved forward on each tick while operations are
                 // still open.

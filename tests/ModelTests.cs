@@ -80,6 +80,9 @@ namespace Profiler.Tests
 				f.Log("Lock", f.Worker, "L1", ProfilerStates.ProfilerUsingResource); Pause();
 				f.Log("Lock", f.Worker, "L1", ProfilerStates.ProfilerComplete);
 				f.Step(f.Main, quotedName, ProfilerStates.ProfilerComplete);
+				f.Step(f.Worker, "Open", ProfilerStates.ProfilerStateStep);
+				// With collection off, an unfinished operation ends at the last event, saved or loaded.
+				f.Component.DataCollectionEnabled = false;
 				f.Flush();
 				f.Analyzer.Save(path);
 				var saved = Describe(f.Analyzer);
@@ -88,7 +91,8 @@ namespace Profiler.Tests
 				{
 					g.Component.DataCollectionEnabled = false;
 					g.Analyzer.Load(path);
-					g.Flush();
+					g.Flush(); Pause();
+					g.Component.DoUpdate(false);
 					Assert.Equal(saved, Describe(g.Analyzer));
 					Assert.Equal(quotedName, g.Operation(quotedName).ItemRecord.BaseName);
 				}
