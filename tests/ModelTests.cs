@@ -46,6 +46,8 @@ namespace Profiler.Tests
 				var suspensions = f.Analyzer.Operations.Where(o => o.ItemRecord.MechanismFlag == MechanismFlags.Suspension).ToList();
 				Assert.Equal(4, suspensions.Count);
 				Assert.All(suspensions, o => Assert.Equal(0, o.Duration));
+				// Break and Resume marks each carry their own thread's step.
+				Assert.All(suspensions, o => Assert.Equal(o.ThreadRecord.DisplayName == "Main" ? "Init" : "Measure", o.FirstAction.StepName));
 				Assert.Equal(new[] { "Main", "Worker" }, f.Analyzer.Threads.Select(t => t.DisplayName).OrderBy(n => n));
 				Assert.Equal(f.Execution.Id, f.Analyzer.Executions.Single().Id);
 			}
