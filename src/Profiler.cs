@@ -75,9 +75,6 @@ namespace NationalInstruments.TestStand.Profiler
         /// <summary>For synchronizing clears.</summary>
 		long mSynchronizingCount;
 
-        /// <summary>For synchronizing clears.</summary>
-        bool mDiscardUnprocessedMessages;
-
         /// <summary>Set to true to show waiting for synchronization events.</summary>
 		bool mShowWaits = true;
 
@@ -623,7 +620,8 @@ namespace NationalInstruments.TestStand.Profiler
 
                             if (discardUnprocessedMessages)
                             {
-                                mDiscardUnprocessedMessages = true;
+                                // Records still queued from earlier ticks came before the marker.
+                                mNewActionRecords.Clear();
                             }
                         }
                         else
@@ -652,14 +650,6 @@ namespace NationalInstruments.TestStand.Profiler
                 // Published only here, after the whole tick, so a waiter never sees the count
                 // before the data was handled.
                 mLastReceivedSynchronizingCount = mPendingSynchronizationCount;
-            }
-
-            if (mDiscardUnprocessedMessages)
-            {
-                mDiscardUnprocessedMessages = false;
-                // Drops records still queued at the end of the tick. In the enabled case these
-                // have already been analyzed and cleared.
-                mNewActionRecords.Clear();
             }
         } // ProcessingCompleteForThisTick
 

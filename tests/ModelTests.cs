@@ -67,6 +67,17 @@ namespace Profiler.Tests
 				f.Step(f.Main, "After", ProfilerStates.ProfilerStateStep);
 				f.Flush();
 				Assert.Equal("After", f.Analyzer.Operations.Single().ItemRecord.BaseName);
+
+				// With display updates paused, the window's clear drops what came before it, not what follows.
+				f.Component.Enabled = false;
+				f.Step(f.Main, "Paused", ProfilerStates.ProfilerStateStep);
+				f.Flush();
+				f.Component.RequestSynchronization(true, true);
+				f.Step(f.Main, "Kept", ProfilerStates.ProfilerStateStep); Pause();
+				f.Flush();
+				f.Component.Enabled = true;
+				f.Component.DoUpdate(false);
+				Assert.Equal("Kept", f.Analyzer.Operations.Single().ItemRecord.BaseName);
 			}
 		}
 
