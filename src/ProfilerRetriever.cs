@@ -19,6 +19,9 @@ namespace NationalInstruments.TestStand.Profiler
 				// The caller holds sProfilerSingletonLock while it polls for this.
 				sProfiler = profiler;
 				Application.Run(profiler.NonStaticProfilerForm);
+				// Mono's X11 driver takes the closed window off the screen only when messages are
+				// next pumped, so pump them once before the thread ends.
+				Application.DoEvents();
 			}
 			catch (Exception e)
 			{
