@@ -46,6 +46,8 @@ namespace Profiler.Tests
 				var suspensions = f.Analyzer.Operations.Where(o => o.ItemRecord.MechanismFlag == MechanismFlags.Suspension).ToList();
 				Assert.Equal(4, suspensions.Count);
 				Assert.All(suspensions, o => Assert.Equal(0, o.Duration));
+				// Break and Resume marks each carry their own thread's step.
+				Assert.All(suspensions, o => Assert.Equal(o.ThreadRecord.DisplayName == "Main" ? "Init" : "Measure", o.FirstAction.StepName));
 				Assert.Equal(new[] { "Main", "Worker" }, f.Analyzer.Threads.Select(t => t.DisplayName).OrderBy(n => n));
 				Assert.Equal(f.Execution.Id, f.Analyzer.Executions.Single().Id);
 			}
@@ -65,6 +67,17 @@ namespace Profiler.Tests
 				f.Step(f.Main, "After", ProfilerStates.ProfilerStateStep);
 				f.Flush();
 				Assert.Equal("After", f.Analyzer.Operations.Single().ItemRecord.BaseName);
+
+				// With display updates paused, the window's clear drops what came before it, not what follows.
+				f.Component.Enabled = false;
+				f.Step(f.Main, "Paused", ProfilerStates.ProfilerStateStep);
+				f.Flush();
+				f.Component.RequestSynchronization(true, true);
+				f.Step(f.Main, "Kept", ProfilerStates.ProfilerStateStep); Pause();
+				f.Flush();
+				f.Component.Enabled = true;
+				f.Component.DoUpdate(false);
+				Assert.Equal("Kept", f.Analyzer.Operations.Single().ItemRecord.BaseName);
 			}
 		}
 
@@ -80,6 +93,9 @@ namespace Profiler.Tests
 				f.Log("Lock", f.Worker, "L1", ProfilerStates.ProfilerUsingResource); Pause();
 				f.Log("Lock", f.Worker, "L1", ProfilerStates.ProfilerComplete);
 				f.Step(f.Main, quotedName, ProfilerStates.ProfilerComplete);
+				f.Step(f.Worker, "Open", ProfilerStates.ProfilerStateStep);
+				// With collection off, an unfinished operation ends at the last event, saved or loaded.
+				f.Component.DataCollectionEnabled = false;
 				f.Flush();
 				f.Analyzer.Save(path);
 				var saved = Describe(f.Analyzer);
@@ -88,7 +104,8 @@ namespace Profiler.Tests
 				{
 					g.Component.DataCollectionEnabled = false;
 					g.Analyzer.Load(path);
-					g.Flush();
+					g.Flush(); Pause();
+					g.Component.DoUpdate(false);
 					Assert.Equal(saved, Describe(g.Analyzer));
 					Assert.Equal(quotedName, g.Operation(quotedName).ItemRecord.BaseName);
 				}
