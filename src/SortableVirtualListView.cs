@@ -393,7 +393,7 @@ namespace NationalInstruments.TestStand.Profiler
 
 		private void ConnectedSelectionFocusChanged()
 		{
-			if (!mUpdatingConnectedFocus && mListSelection != null)
+			if (!mUpdatingConnectedFocus && mListSelection != null && IsHandleCreated)
 			{
 				// While the data lists are changing, focus is applied without scrolling.
 				ApplyFocus(mListSelection, !mProfilerBaseControl.ProfilerComponent.DataListsChanging);
@@ -458,7 +458,7 @@ namespace NationalInstruments.TestStand.Profiler
 
 		private void ConnectedSelectionChanged()
 		{
-			if (!mIgnoreConnectedSelectionEvents && mListSelection != null)
+			if (!mIgnoreConnectedSelectionEvents && mListSelection != null && IsHandleCreated)
 			{
 				ApplyListSelection(mListSelection, !mProfilerBaseControl.ProfilerComponent.DataListsChanging);
 			}
@@ -466,13 +466,15 @@ namespace NationalInstruments.TestStand.Profiler
 		private delegate void DeferredSelectedIndexChangedDelegate();
 
 		/// <summary>
-		/// A virtual list ignores a selection added before its handle exists, so the connected
-		/// selection is applied again once the list can show it.
+		/// A virtual list ignores a selection added before its handle exists, and under Mono a
+		/// handle created while the list is hidden leaves its header blank; so the connected
+		/// selection and focus are applied once the list has its handle.
 		/// </summary>
 		protected override void OnHandleCreated(EventArgs e)
 		{
 			base.OnHandleCreated(e);
 			BeginInvoke(new MethodInvoker(ConnectedSelectionChanged));
+			BeginInvoke(new MethodInvoker(ConnectedSelectionFocusChanged));
 		}
 
 		/// <summary>
