@@ -412,7 +412,7 @@ namespace Profiler.Tests
 				w.Form.LoadProfile(path);
 				w.Flush();
 				var before = w.Analyzer.Threads.Select(t => t.Id).ToList();
-				w.Component.ThreadSelection.SelectionIndices = pair.Select(o => before.IndexOf(o.ThreadRecord.UniqueThreadId.Split('|')[0])).ToList();
+				w.Component.ThreadSelection.SelectionIndices = pair.Select(o => w.Analyzer.Threads.FindIndex(t => t.UniqueThreadId == o.ThreadRecord.UniqueThreadId)).ToList();
 				w.Click("diffSelectedThreadsToolStripMenuItem", d =>
 				{
 					Find<CheckBox>(d, "moveToUniqueThreadsCheckBox").Checked = true;
