@@ -972,7 +972,9 @@ namespace NationalInstruments.TestStand.Profiler
 
 			if (hScrollBar.LargeChange < cScrollRange)
 			{
-				int diff = e.NewValue - hScrollBar.Value;
+				// The keys pass the old value; the bar's own Scroll event under Mono carries none (-1)
+				// and comes while the bar still holds the old value.
+				int diff = e.NewValue - (e.OldValue >= 0 ? e.OldValue : hScrollBar.Value);
 				if (diff != 0)
 				{
 					double range = cScrollRange - hScrollBar.LargeChange;

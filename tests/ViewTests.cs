@@ -385,6 +385,54 @@ namespace Profiler.Tests
 		}
 
 		[Fact]
+		public void GraphKeysAndAScrollBarArrowMoveTheViewAcrossTheWiderGraph()
+		{
+			OnUiThread(host =>
+			{
+				host.LogScenario();
+				var graph = host.View<ItemUsagePerThreadControl>();
+				var surface = graph.Controls.OfType<DrawingSurface>().Single();
+				graph.ZoomMode = ZoomModes.Manual;
+				graph.ZoomPercent *= 30;
+				host.Pump();
+				// A key as the message loop hands it to the focused graph.
+				Func<Keys, DoubleRectangle> press = key =>
+				{
+					var message = Message.Create(surface.Handle, 0x100, (IntPtr)(int)key, IntPtr.Zero);
+					surface.PreProcessMessage(ref message);
+					host.Pump();
+					return ViewRectangle(graph);
+				};
+				double right = graph.DocumentSize.Width;
+				Assert.InRange(press(Keys.End).Right, right - 1, right + 1);
+				Assert.InRange(press(Keys.Right).Right, right - 1, right + 1);
+				var view = press(Keys.Left);
+				Assert.InRange(right - view.Right, 1, 0.9 * view.Width);
+				Assert.Equal(0, press(Keys.Home).X);
+				Assert.InRange(press(Keys.Right).X, 1, 0.9 * view.Width);
+				Assert.Equal(0, press(Keys.Left).X);
+
+				// One click on the bar's right arrow moves one small step.
+				var bar = graph.Controls.OfType<HScrollBar>().Single();
+				var args = new MouseEventArgs(MouseButtons.Left, 1, bar.Width - bar.Height / 2, bar.Height / 2, 0);
+				typeof(Control).GetMethod("OnMouseDown", Hidden).Invoke(bar, new object[] { args });
+				typeof(Control).GetMethod("OnMouseUp", Hidden).Invoke(bar, new object[] { args });
+				host.Pump();
+				Assert.InRange(ViewRectangle(graph).X, 1, 0.9 * view.Width);
+
+				// At the right edge the view follows new data.
+				press(Keys.End);
+				host.F.Step(host.F.Main, "Delta", ProfilerStates.ProfilerStateStep); Sleep(50);
+				host.F.Step(host.F.Main, "Delta", ProfilerStates.ProfilerComplete);
+				host.F.Flush();
+				host.Pump();
+				Assert.True(graph.DocumentSize.Width > right + view.Width);
+				Assert.InRange(ViewRectangle(graph).Right, graph.DocumentSize.Width - 1, graph.DocumentSize.Width + 1);
+			},
+			() => new ItemUsagePerThreadControl());
+		}
+
+		[Fact]
 		public void ClickOnAGraphSelectsInTheSharedSelectionAndTheTablesShowIt()
 		{
 			OnUiThread(host =>
