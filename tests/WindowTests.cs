@@ -306,6 +306,28 @@ namespace Profiler.Tests
 		}
 
 		[Fact]
+		public void StoppingCollectionWithOpenOperationsKeepsThemOnNoAndDeletesThemOnYes()
+		{
+			OnUiThread(w =>
+			{
+				w.LogScenario();
+				w.Log("Step", w.Main, "Open", ProfilerStates.ProfilerStateStep);
+				var button = w.Get<Button>("collectDataButton");
+				w.Run(button.PerformClick, Answer(DialogResult.No, "1 operations have not finished."));
+				Assert.False(w.Form.DataCollectionEnabled);
+				Assert.Equal("Paused", button.Text);
+				Assert.Contains("Open@Main", w.Operations());
+				w.Run(button.PerformClick);
+				Assert.True(w.Form.DataCollectionEnabled);
+				Assert.Equal("Running", button.Text);
+				w.Run(button.PerformClick, Answer(DialogResult.Yes, "1 operations have not finished."));
+				w.Flush();
+				Assert.Equal(new[] { "Beta@Main", "Alpha@Worker", "Gamma@Worker", "Beta@Worker" }, w.Operations());
+				Assert.Equal(0, w.Analyzer.NumberOfIncompleteOperations);
+			});
+		}
+
+		[Fact]
 		public void OpenReplacesTheDataPausesCollectionAndOffersToDeleteIncompleteOperations()
 		{
 			OnUiThread(w =>
@@ -724,6 +746,56 @@ namespace Profiler.Tests
 				Assert.Equal("Hide operations shorter than (s):", w.Get<Label>("hideShortOperationsLabel").Text);
 				Assert.Equal(0.002m, box.Value);
 				Near(gamma.Duration, duration());
+			});
+		}
+
+		[Fact]
+		public void TableTimesCountFromTheFirstEventOrFromTheEnginesStart()
+		{
+			OnUiThread(w =>
+			{
+				double before = w.Engine.SecondsSinceStart;
+				w.LogScenario();
+				double after = w.Engine.SecondsSinceStart;
+				var gamma = w.Analyzer.Operations[w.Index("Gamma")];
+				double first = w.Analyzer.Operations[w.Index("Beta", "Main")].StartTime;
+				var operations = w.Get<Control>("operationsControl");
+				var events = w.Get<Control>("eventsControl");
+				Assert.Equal(0, Number(Rows(events)[0][4]));
+				Near(gamma.StartTime - first, Number(Rows(operations)[w.Index("Gamma")][6]));
+				w.Form.TimeOriginInTables = TimeOrigin.ApplicationStartup;
+				w.Flush();
+				Assert.InRange(Number(Rows(events)[0][4]), before, after);
+				Near(gamma.StartTime, Number(Rows(operations)[w.Index("Gamma")][6]));
+			});
+		}
+
+		[Fact]
+		public void ActiveGraphShowsItsTabAndTheSplitterPercentageMovesTheSplitter()
+		{
+			OnUiThread(w =>
+			{
+				var itemGraph = w.Get<Control>("itemGraph");
+				var threadGraph = w.Get<Control>("threadGraph");
+				w.Form.ActiveGraph = ProfilerGraph.ThreadUsagePerItem;
+				Pump();
+				Assert.True(threadGraph.Visible);
+				Assert.False(itemGraph.Visible);
+				w.Form.ActiveGraph = ProfilerGraph.ItemUsagePerThread;
+				Pump();
+				Assert.True(itemGraph.Visible);
+				Assert.False(threadGraph.Visible);
+
+				var split = w.Get<SplitContainer>("graphsVersusListsSplitContainer");
+				w.Form.GraphsAndTablesSplitterPercentage = 0;
+				Pump();
+				Near(split.Panel1MinSize, split.Panel1.Height, 1);
+				w.Form.GraphsAndTablesSplitterPercentage = 100;
+				Pump();
+				Near(split.Panel2MinSize, split.Panel2.Height, 1);
+				w.Form.GraphsAndTablesSplitterPercentage = 50;
+				Pump();
+				Near(split.Panel1.Height - split.Panel1MinSize, split.Panel2.Height - split.Panel2MinSize, 2);
 			});
 		}
 
