@@ -113,9 +113,7 @@ namespace Profiler.Tests
 				Cursor.Position = surface.PointToScreen(client);
 				Pump();
 				Cursor.Position = surface.PointToScreen(client); // again, in case the pointer moved meanwhile
-				var args = new MouseEventArgs(MouseButtons.Left, 1, client.X, client.Y, 0);
-				typeof(Control).GetMethod("OnMouseDown", Hidden).Invoke(surface, new object[] { args });
-				typeof(Control).GetMethod("OnMouseUp", Hidden).Invoke(surface, new object[] { args });
+				LeftClick(surface, client.X, client.Y);
 				Pump();
 			}
 
@@ -143,9 +141,15 @@ namespace Profiler.Tests
 		{
 			var items = typeof(ListView).GetField("item_control", Hidden).GetValue(list);
 			var bounds = list.GetItemRect(row);
-			var args = new MouseEventArgs(MouseButtons.Left, 1, bounds.X + 5, bounds.Y + 3, 0);
-			typeof(Control).GetMethod("OnMouseDown", Hidden).Invoke(items, new object[] { args });
-			typeof(Control).GetMethod("OnMouseUp", Hidden).Invoke(items, new object[] { args });
+			LeftClick((Control)items, bounds.X + 5, bounds.Y + 3);
+		}
+
+		/// <summary>A left press and release at a client point, given to the control's own mouse handling.</summary>
+		static void LeftClick(Control control, int x, int y)
+		{
+			var args = new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
+			typeof(Control).GetMethod("OnMouseDown", Hidden).Invoke(control, new object[] { args });
+			typeof(Control).GetMethod("OnMouseUp", Hidden).Invoke(control, new object[] { args });
 		}
 
 		static string[] Column(Control view, int column) { return Rows(view).Select(r => r[column]).ToArray(); }
@@ -414,9 +418,7 @@ namespace Profiler.Tests
 
 				// One click on the bar's right arrow moves one small step.
 				var bar = graph.Controls.OfType<HScrollBar>().Single();
-				var args = new MouseEventArgs(MouseButtons.Left, 1, bar.Width - bar.Height / 2, bar.Height / 2, 0);
-				typeof(Control).GetMethod("OnMouseDown", Hidden).Invoke(bar, new object[] { args });
-				typeof(Control).GetMethod("OnMouseUp", Hidden).Invoke(bar, new object[] { args });
+				LeftClick(bar, bar.Width - bar.Height / 2, bar.Height / 2);
 				host.Pump();
 				Assert.InRange(ViewRectangle(graph).X, 1, 0.9 * view.Width);
 
