@@ -79,7 +79,7 @@ namespace NationalInstruments.TestStand.Profiler
 
             // else If property is the new value, then do nothing
             // else if property is a different value, then make it "..."
-            else if (newName != property && property != "...")
+            else if (newName != string.Empty && newName != property && property != "...")
             {
                 property = "...";
                 return true;

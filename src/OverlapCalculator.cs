@@ -116,12 +116,13 @@ namespace NationalInstruments.TestStand.Profiler
         }
 
         /// <summary>
-        /// Reuses the lowest free row unless the list has none free; otherwise adds a new row.
+        /// Under UseAnyEmptyRow, reuses the lowest free row if there is one; otherwise adds a new
+        /// row after the last row in use.
         /// </summary>
         int AddRow(List<T> rowUsageList, T item)
         {
             int count = rowUsageList.Count;
-            if (PackingPolicy == PackingPolicy.AddOnlyBeyondLastRow)
+            if (PackingPolicy == PackingPolicy.UseAnyEmptyRow)
             {
                 for (int i = 0; i < count; ++i)
                 {

@@ -22,14 +22,16 @@ namespace Profiler.Tests
 				f.Log("Lock", f.Worker, "L1", ProfilerStates.ProfilerComplete); Pause();
 				f.Step(f.Worker, "Measure", ProfilerStates.ProfilerComplete);
 
+				f.Execution.RunTimeVariables.Attributes.SetValBoolean("NI.SemiconductorModule.IsLotController", 1, true);
 				f.Engine.PostUIMessage(new UIMessage(UIMessageCodes.UIMsg_ModelState_Identified, f.Execution, f.Main, stringData: "SN-1"));
 				f.Engine.PostUIMessage(new UIMessage(UIMessageCodes.UIMsg_ModelState_BeginTesting, f.Execution, f.Main, activeXData: f.Main.SequenceContext)); Pause();
 				f.Engine.PostUIMessage(new UIMessage(UIMessageCodes.UIMsg_ModelState_TestingComplete, f.Execution, f.Main, activeXData: f.Main.SequenceContext)); Pause();
+				f.Engine.PostUIMessage(new UIMessage(UIMessageCodes.UIMsg_EndExecution, f.Execution)); Pause();
 				f.Engine.PostUIMessage(new UIMessage(UIMessageCodes.UIMsg_BreakOnBreakpoint, f.Execution, f.Main, isSynchronous: true)); Pause();
 				f.Engine.PostUIMessage(new UIMessage(UIMessageCodes.UIMsg_ResumeFromBreak, f.Execution, f.Main, isSynchronous: true));
 				f.Flush();
 
-				Assert.Equal(8, f.Analyzer.Operations.Count);
+				Assert.Equal(9, f.Analyzer.Operations.Count);
 				var init = f.Operation("Init");
 				var measure = f.Operation("Measure");
 				var lockOperation = f.Operation("L1");
@@ -43,6 +45,10 @@ namespace Profiler.Tests
 				var uut = f.Operation("SN-1");
 				Assert.Equal(MechanismFlags.UUT, uut.ItemRecord.MechanismFlag);
 				Assert.True(uut.Complete && uut.StartTime > measure.EndTime);
+				// The lot ends with no context; its empty names keep those it began with.
+				var lot = f.Analyzer.Operations.Single(o => o.ItemRecord.MechanismFlag == MechanismFlags.Lot);
+				Assert.True(lot.Complete && lot.EndTime >= uut.EndTime);
+				Assert.Equal(new[] { "Init", "MainSequence", "Seq.seq" }, new[] { lot.StepName, lot.SequenceName, lot.ItemRecord.FileDisplayName });
 				var suspensions = f.Analyzer.Operations.Where(o => o.ItemRecord.MechanismFlag == MechanismFlags.Suspension).ToList();
 				Assert.Equal(4, suspensions.Count);
 				Assert.All(suspensions, o => Assert.Equal(0, o.Duration));
@@ -53,6 +59,27 @@ namespace Profiler.Tests
 			}
 		}
 	
+		[Fact]
+		public void ANewOperationTakesALevelBeyondTheLastOneStillInUseOnItsThread()
+		{
+			using (var f = new Fixture())
+			{
+				f.Step(f.Main, "Outer", ProfilerStates.ProfilerStateStep); Pause();
+				f.Log("Lock", f.Main, "L1", ProfilerStates.ProfilerUsingResource); Pause();
+				f.Log("Lock", f.Main, "L2", ProfilerStates.ProfilerUsingResource); Pause();
+				f.Log("Lock", f.Main, "L1", ProfilerStates.ProfilerComplete); Pause();
+				f.Step(f.Main, "Inner", ProfilerStates.ProfilerStateStep); Pause();
+				f.Step(f.Main, "Inner", ProfilerStates.ProfilerComplete);
+				f.Log("Lock", f.Main, "L2", ProfilerStates.ProfilerComplete);
+				f.Step(f.Main, "Outer", ProfilerStates.ProfilerComplete);
+				f.Flush();
+
+				var thread = f.Operation("Outer").ThreadRecord;
+				Assert.Equal(new[] { 0, 1, 2, 3 }, new[] { "Outer", "L1", "L2", "Inner" }.Select(n => thread.GetOperationLevel(f.Operation(n))));
+				Assert.Equal(4, thread.NumberOfOperationLevels);
+			}
+		}
+
 		[Fact]
 		public void ClearMarkerEmptiesTheDataAndLaterActionsStillArrive()
 		{
