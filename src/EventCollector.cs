@@ -369,8 +369,8 @@ namespace NationalInstruments.TestStand.Profiler
                     for (int i = 0; i < threadCount; ++i)
                     {
                         Thread thread = execution.GetThread(i);
-                        // As on break, each thread's Ended Suspension gets its own context.
-                        mEngine.LogProfilerAction("Suspension", string.Empty, thread.GetSequenceContext(0, out _), thread.UniqueThreadId, thread.DisplayName, thread.DisplayName, ProfilerStates.ProfilerState_Ended, "Resume", 0.0, /* force */ true, null);
+                        // As on break, each thread's instantaneous Suspension gets its own context.
+                        mEngine.LogProfilerAction("Suspension", string.Empty, thread.GetSequenceContext(0, out _), thread.UniqueThreadId, thread.DisplayName, thread.DisplayName, ProfilerStates.ProfilerState_Instantaneous, "Resume", 0.0, /* force */ true, null);
                     }
                     break;
             }

@@ -176,10 +176,10 @@ namespace NationalInstruments.TestStand.Profiler
                     }
                 }
 
-                // With no incomplete operations, the next scan stops at every existing record;
-                // only later-starting records are considered.
-                if (oldestIncompleteTime < 0)
-                    mStartTimeOfOldestIncompleteOperation = double.MaxValue;
+                // With no incomplete operations, the next scan stops at the records that started
+                // before the newest one, so only it and later-starting records are considered.
+                if (oldestIncompleteTime < 0 && EventAnalyzer.Operations.Count > 0)
+                    mStartTimeOfOldestIncompleteOperation = EventAnalyzer.Operations[EventAnalyzer.Operations.Count - 1].StartTime;
                 // The marker only moves forward, so an operation seen incomplete before is scanned
                 // again until it completes.
                 if (oldestIncompleteTime > mStartTimeOfOldestIncompleteOperation)

@@ -97,6 +97,7 @@ namespace NationalInstruments.TestStand.Profiler
 					IntPtr enumHandle = IntPtr.Zero;
 					ICorRuntimeHost host = null;
 					AppDomain profilerDomain = null;
+					bool enumerated = false;
 					try
 					{
 						host = new CorRuntimeHostClass();
@@ -115,6 +116,7 @@ namespace NationalInstruments.TestStand.Profiler
 							}
 							host.NextDomain(enumHandle, out domain);
 						}
+						enumerated = true;
 					}
 					finally
 					{
@@ -128,9 +130,9 @@ namespace NationalInstruments.TestStand.Profiler
 								Marshal.ReleaseComObject(host);
 						}
 
-						// Creation happens in the finally block after the COM host is released, so
-						// a domain is created even if enumeration threw.
-						if ((profilerDomain == null) && createIfDoesNotExist)
+						// Creation happens in the finally block after the COM host is released, and
+						// only once the enumeration has finished, so a throw creates no domain.
+						if ((profilerDomain == null) && createIfDoesNotExist && enumerated)
 						{
 							AppDomainSetup setup = new AppDomainSetup();
 							setup.LoaderOptimization = LoaderOptimization.MultiDomain;

@@ -642,6 +642,8 @@ namespace NationalInstruments.TestStand.Profiler
 			{
 				LargeImageList = new ImageList();
 			}
+			// Each stream was read to its end above.
+			ascSortIconStream.Position = descSortIconStream.Position = smallAscSortIconStream.Position = smallDescSortIconStream.Position = 0;
 			LargeImageList.Images.Add(new Bitmap(ascSortIconStream));
 			LargeImageList.Images.Add(new Bitmap(descSortIconStream));
 			LargeImageList.Images.Add(new Bitmap(smallAscSortIconStream));
