@@ -286,9 +286,8 @@ namespace NationalInstruments.TestStand.Profiler
 
 				if (value == null)
 				{
-					// Null or an item not in the list sets the field directly, so FocusChanged is
-					// not raised for these cases.
-					mFocusIndex = -1;
+					// Null or an item not in the list clears the focus.
+					this.FocusIndex = -1;
 					return;
 				}
 
@@ -304,7 +303,7 @@ namespace NationalInstruments.TestStand.Profiler
 					}
 				}
 
-				mFocusIndex = -1;
+				this.FocusIndex = -1;
 			}
 		}
 

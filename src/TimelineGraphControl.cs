@@ -312,7 +312,9 @@ namespace NationalInstruments.TestStand.Profiler
 
 			imageSize.Width = (int)(imageSize.Width * scaleFactorWidth + 0.5);
 			imageSize.Height = (int)(imageSize.Height * scaleFactorHeight + 0.5);
-			Bitmap image = new Bitmap((int)(imageSize.Width), (int)(imageSize.Height), drawingSurface.CreateGraphics());
+			Graphics drawingSurfaceGraphics = drawingSurface.CreateGraphics();
+			Bitmap image = new Bitmap((int)(imageSize.Width), (int)(imageSize.Height), drawingSurfaceGraphics);
+			drawingSurfaceGraphics.Dispose();
 			Graphics imageGraphics = Graphics.FromImage(image);
 			imageGraphics.ScaleTransform((float)scaleFactorWidth, (float)scaleFactorHeight);
 
@@ -337,6 +339,7 @@ namespace NationalInstruments.TestStand.Profiler
 			ZoomPercent = savedZoomFactor;
 			ScrollPosition = savedScrollPosition;
 			drawingSurfaceBackgroundBrush.Dispose();
+			imageGraphics.Dispose();
 			return image;
 		}
 
@@ -1519,7 +1522,7 @@ namespace NationalInstruments.TestStand.Profiler
 				// this is the right end of the timeline
 				double rightEndPixelLocation = t0PixelLocation + timelineDuration * mPixelsPerSecond;
 
-				DrawTimeAxisLabel(graphics, drawEndTime, rightEndPixelLocation, majorLabelTopPixelLocation, axisLabelOverlaper, true);
+				DrawTimeAxisLabel(graphics, timelineDuration, rightEndPixelLocation, majorLabelTopPixelLocation, axisLabelOverlaper, true);
 
 				DoubleRectangle leftTickRectangle = new DoubleRectangle(new DoublePoint(leftEndPixelLocation - 1, tickTopPixelLocation), new DoubleSize(3, 11));
 				DoubleRectangle rightTickRectangle = new DoubleRectangle(new DoublePoint(rightEndPixelLocation - 1, tickTopPixelLocation), new DoubleSize(3, 11));
